@@ -1615,7 +1615,7 @@ namespace SVGPICMAKER
             {
                 LoadSVG(System.IO.Path.GetDirectoryName(filename)+"\\"+sufile);
             }
-            svgdefhint = svg.GetPropertieTable();
+            svgdefhint = new Hashtable(svg.GetPropertieTable());
             RefreshKoma();
             this.setPicSVGImage();
             svgdeffile = filename;
@@ -1831,7 +1831,7 @@ namespace SVGPICMAKER
             if(svg!=null)
             {
                 sb.Append("\r\n");
-                Hashtable seqsets = svg.GetSequentialSets();
+                Hashtable seqsets = new Hashtable(svg.GetSequentialSets());
                 int[] keys1 = new int[seqsets.Count];
                 seqsets.Keys.CopyTo(keys1,0);
                 System.Array.Sort(keys1);
@@ -1869,7 +1869,7 @@ namespace SVGPICMAKER
             if(svg!=null)
             {
                 sb.Append("\r\n");
-                Hashtable aliassets =svg.GetAliasSets();
+                Hashtable aliassets =new Hashtable(svg.GetAliasSets());
                 string[] keys = new string[aliassets.Count];
                 aliassets.Keys.CopyTo(keys,0);
                 AliasCompareator comparator = new AliasCompareator();
