@@ -278,6 +278,7 @@ namespace SVGPICMAKER
             this.btnEditHint.Size = new System.Drawing.Size(128, 24);
             this.btnEditHint.TabIndex = 14;
             this.btnEditHint.Text = "ヒント情報編集";
+            this.btnEditHint.Click += new System.EventHandler(this.txtHint_DoubleClick);
             // 
             // chkNext
             // 
@@ -1245,10 +1246,13 @@ namespace SVGPICMAKER
                 case ".gif":
                     iformat = System.Drawing.Imaging.ImageFormat.Gif;
                     break;
+                case ".jpg":
+                    iformat = System.Drawing.Imaging.ImageFormat.Jpeg;
+                    break;
                 case ".png":
                     iformat = System.Drawing.Imaging.ImageFormat.Png;
                     break;
-                // Any extension other than .bmp, .gif or .png is written as PNG data.
+                // Any extension other than .bmp, .gif, .jpg or .png is written as PNG data.
                 default:
                     iformat = System.Drawing.Imaging.ImageFormat.Png;
                     break;
@@ -1611,9 +1615,9 @@ namespace SVGPICMAKER
             }
             // The surface file name is taken as relative to the definition file's folder.
             string sufile = svg.GetProperty("surfacefile");
-            if(sufile!=string.Empty)
+            if(readpic && sufile!=string.Empty)
             {
-                LoadSVG(System.IO.Path.GetDirectoryName(filename)+"\\"+sufile);
+                LoadSVG(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(filename),sufile));
             }
             svgdefhint = new Hashtable(svg.GetPropertieTable());
             RefreshKoma();
@@ -1740,7 +1744,7 @@ namespace SVGPICMAKER
             }
 
             chkNext.Checked = sp.IsNextAtSetSprite;
-            menuShowNumber.Checked = sp.IsNumberDisplay;
+            menuShowNumber.Checked = isShowNumber = sp.IsNumberDisplay;
             // The companion editor is opened if needed, because the settings below are applied to
             // its controls.
             if(frmBmp == null)

@@ -45,27 +45,31 @@ namespace SVGPICMAKER.Tests
 			o.GetType().GetField(field, All).SetValue(o, value);
 		}
 
-		/// <summary>Runs act; each modal form that opens meanwhile gets the next answer.</summary>
+		/// <summary>
+		/// Runs act; each modal form that opens meanwhile gets the next answer. One that opens
+		/// when no answer is left is closed, and the test fails with its title.
+		/// </summary>
 		public static void Answer(Action act, params Action<Form>[] answers)
 		{
 			Queue<Action<Form>> todo = new Queue<Action<Form>>(answers);
 			List<Form> seen = new List<Form>();
+			string unexpected = null;
 			Timer t = new Timer();
 			t.Interval = 50;
 			t.Tick += delegate
 			{
 				foreach (Form f in new ArrayList(Application.OpenForms))
 				{
-					if (f.Modal && f.Visible && !seen.Contains(f) && todo.Count > 0)
-					{
-						seen.Add(f);
-						todo.Dequeue()(f);
-					}
+					if (!f.Modal || !f.Visible || seen.Contains(f)) continue;
+					seen.Add(f);
+					if (todo.Count > 0) todo.Dequeue()(f);
+					else { unexpected = f.Text; f.Close(); }
 				}
 			};
 			t.Start();
 			try { act(); }
 			finally { t.Dispose(); }
+			Assert.Null(unexpected);
 			Assert.Empty(todo);
 		}
 
