@@ -1149,7 +1149,7 @@ namespace SVGPICMAKER {
 			this.nUDHeight.Value=this.GH*this.nUDRatio.Value/100;
 			this.selw=(int)this.nUDWidth.Value;
 			this.selh=(int)this.nUDHeight.Value;
-			this.svgbmp=new Bitmap(GW,GH,System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+			this.svgbmp=new Bitmap(GW,GH,System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			this.svgG=Graphics.FromImage(this.svgbmp);
 			this.SelectAt(this.selRec.Left+selw/2,this.selRec.Top+selh/2);
 		}
@@ -1173,6 +1173,7 @@ namespace SVGPICMAKER {
 			switch(fInf.Extension.ToLower()) {
 				case ".bmp": f=System.Drawing.Imaging.ImageFormat.Bmp; break;
 				case ".gif": f=System.Drawing.Imaging.ImageFormat.Gif; break;
+				case ".jpg": f=System.Drawing.Imaging.ImageFormat.Jpeg; break;
 				case ".png": f=System.Drawing.Imaging.ImageFormat.Png; break;
 				default: f=System.Drawing.Imaging.ImageFormat.Png; break;
 			}
@@ -1220,9 +1221,9 @@ namespace SVGPICMAKER {
 			int facenumber=filename2number(namebase);
 			string realfile;
 			if(facenumber==-1) {
-				realfile=this.tsgdir+"\\"+namebase+".png";
+				realfile=Path.Combine(this.tsgdir,namebase+".png");
 			} else {
-				realfile=this.tsgdir+"\\"+facenumber.ToString()+".png";
+				realfile=Path.Combine(this.tsgdir,facenumber.ToString()+".png");
 			}
 
 			if(File.Exists(realfile)) {
@@ -1283,7 +1284,7 @@ namespace SVGPICMAKER {
 				} else if(this.fBDLoad.SelectedPath!=null) {
 					def=this.fBDLoad.SelectedPath;
 				}
-				String fname=def+"\\"+hint["filename"];
+				String fname=Path.Combine(def,hint["filename"].ToString());
 				// A file that is not in the list and doesn't exist leaves the current picture
 				// selected.
 				if(this.cboFlist.Items.Contains(fname)) {//あらかじめ列挙されていた（理想系）
