@@ -668,14 +668,14 @@ namespace SVGPICMAKER {
 			if(this.cboFlist.Items.Count==0)
 				return;
 
-			// The image is flattened onto bkColor in a 24bpp bitmap, so transparent PNG areas take
+			// The image is flattened onto bkColor in a 32bpp RGB bitmap, so transparent PNG areas take
 			// bkColor. Copying into buf before closing the stream keeps facebmp free of the stream
 			// that Image.FromStream reads from.
 			this.filename=this.cboFlist.Text;
 			try {
 				FileStream fstr=File.Open(this.filename,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
 				this.facebmp=(Bitmap)Image.FromStream(fstr);
-				Bitmap buf=new Bitmap(this.facebmp.Width,this.facebmp.Height,System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+				Bitmap buf=new Bitmap(this.facebmp.Width,this.facebmp.Height,System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 				Graphics gra=Graphics.FromImage(buf);
 
 				// bkColor で塗りつぶし
@@ -943,13 +943,13 @@ namespace SVGPICMAKER {
 		}
 		/// <summary>
 		/// The top-left pixel is taken as the background colour, and every pixel of exactly that
-		/// colour is remapped to the colour shown in pbTrans. The result is a new 24bpp bitmap that
+		/// colour is remapped to the colour shown in pbTrans. The result is a new 32bpp RGB bitmap that
 		/// replaces facebmp.
 		/// </summary>
 		private void transbmp() {
 			if(this.facebmp==null)return;
 			Bitmap ret=new Bitmap(this.facebmp.Width,this.facebmp.Height,
-				System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+				System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 			System.Drawing.Imaging.ColorMap[] cmap=new System.Drawing.Imaging.ColorMap[1];
 			cmap[0]=new System.Drawing.Imaging.ColorMap();
 			cmap[0].OldColor=this.facebmp.GetPixel(0,0);
@@ -1149,7 +1149,7 @@ namespace SVGPICMAKER {
 			this.nUDHeight.Value=this.GH*this.nUDRatio.Value/100;
 			this.selw=(int)this.nUDWidth.Value;
 			this.selh=(int)this.nUDHeight.Value;
-			this.svgbmp=new Bitmap(GW,GH,System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			this.svgbmp=new Bitmap(GW,GH,System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 			this.svgG=Graphics.FromImage(this.svgbmp);
 			this.SelectAt(this.selRec.Left+selw/2,this.selRec.Top+selh/2);
 		}

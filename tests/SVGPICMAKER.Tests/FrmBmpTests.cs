@@ -56,7 +56,12 @@ namespace SVGPICMAKER.Tests
 		{
 			ComboBox list = Ui.Get<ComboBox>(ed, "cboFlist");
 			Assert.Equal(new[] { "face03.bmp", "face12.png" }, list.Items.Cast<string>().Select(Path.GetFileName));
-			Assert.Equal(new Size(96, 128), Ui.Get<PictureBox>(ed, "picMain").Size);
+			PictureBox pic = Ui.Get<PictureBox>(ed, "picMain");
+			Assert.Equal(new Size(96, 128), pic.Size);
+			pic.Refresh();
+			Bitmap screen = new Bitmap(96, 128);
+			using (Graphics g = Graphics.FromImage(screen)) g.CopyFromScreen(pic.PointToScreen(Point.Empty), Point.Empty, screen.Size);
+			Assert.Equal(Color.Red.ToArgb(), screen.GetPixel(72, 96).ToArgb());
 			Ui.Click(ed, "btnPrev_Click");
 			Assert.EndsWith("face12.png", Files(ed));
 			Assert.Equal(new Size(48, 64), Ui.Get<PictureBox>(ed, "picMain").Size);
