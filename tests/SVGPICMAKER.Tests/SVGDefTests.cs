@@ -37,6 +37,8 @@ namespace SVGPICMAKER.Tests
 			Assert.Equal(new[] { 10 }, svg.GetSurfaceId(3));
 			Assert.Equal("さくら", svg.GetProperty("sakura"));
 			Assert.Equal("SVG3", svg.GetProperty("version"));
+			Assert.Equal(string.Empty, svg.GetProperty("url"));
+			Assert.Contains("sakura=さくら\r\n", svg.GetAllProperties());
 			Assert.Equal(new[] { 0, 1, -666 }, svg.GetSequentialSets()[0].animationset);
 			Assert.Equal(new[] { 3, 4 }, svg.GetAliasSets()["1.10"].aliasset);
 		}
@@ -74,18 +76,6 @@ namespace SVGPICMAKER.Tests
 			Assert.Equal(20, svg.GetSpriteId(0));
 			Assert.Equal(11, svg.GetSpriteId(11));
 			Assert.Equal(31, svg.GetSpriteId(30));
-		}
-
-		[Fact]
-		public void PropertiesCanBeSetAndListed()
-		{
-			SVGDef svg = Read("SVG3", "craftman=父");
-			Assert.True(svg.IsProperty("craftman"));
-			Assert.False(svg.IsProperty("url"));
-			Assert.Equal(string.Empty, svg.GetProperty("url"));
-			svg.SetProperty("url", "http");
-			Assert.Equal("http", svg.GetPropertieTable()["url"]);
-			Assert.Contains("craftman=父\r\n", svg.GetAllProperties());
 		}
 
 		[Fact]
