@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using Xunit;
 
@@ -17,6 +18,15 @@ namespace SVGPICMAKER.Tests
 	static class Ui
 	{
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+		/// <summary>
+		/// Mono's file dialogs open at the folder they last used, or at the desktop once that
+		/// folder is gone; a desktop that doesn't exist makes them refuse every path.
+		/// </summary>
+		static Ui()
+		{
+			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
+		}
 
 		public static object Call(object o, string name, params object[] args)
 		{
@@ -46,29 +56,44 @@ namespace SVGPICMAKER.Tests
 		}
 
 		/// <summary>
-		/// Runs act; each modal form that opens meanwhile gets the next answer. One that opens
-		/// when no answer is left is closed, and the test fails with its title.
+		/// Runs act; each modal form that opens meanwhile, also while an answer runs, gets the
+		/// next answer. One that opens when no answer is left is closed, and the test fails with
+		/// its title; an answer that fails fails the test. Either way every modal form still
+		/// open is closed. An answer runs outside the timer's tick, as Mono fires no tick while
+		/// one runs.
 		/// </summary>
 		public static void Answer(Action act, params Action<Form>[] answers)
 		{
 			Queue<Action<Form>> todo = new Queue<Action<Form>>(answers);
 			List<Form> seen = new List<Form>();
 			string unexpected = null;
+			ExceptionDispatchInfo failed = null;
 			Timer t = new Timer();
 			t.Interval = 50;
 			t.Tick += delegate
 			{
 				foreach (Form f in new ArrayList(Application.OpenForms))
 				{
-					if (!f.Modal || !f.Visible || seen.Contains(f)) continue;
-					seen.Add(f);
-					if (todo.Count > 0) todo.Dequeue()(f);
-					else { unexpected = f.Text; f.Close(); }
+					if (!f.Modal || !f.Visible) continue;
+					if (unexpected != null || failed != null) f.Close();
+					else if (seen.Contains(f)) continue;
+					else if (todo.Count == 0) { unexpected = f.Text; f.Close(); }
+					else
+					{
+						seen.Add(f);
+						Action<Form> answer = todo.Dequeue();
+						f.BeginInvoke((MethodInvoker)delegate
+						{
+							try { answer(f); }
+							catch (Exception e) { failed = ExceptionDispatchInfo.Capture(e); }
+						});
+					}
 				}
 			};
 			t.Start();
 			try { act(); }
 			finally { t.Dispose(); }
+			if (failed != null) failed.Throw();
 			Assert.Null(unexpected);
 			Assert.Empty(todo);
 		}
