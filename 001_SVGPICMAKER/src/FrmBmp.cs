@@ -286,7 +286,6 @@ namespace SVGPICMAKER {
 			this.nUDWidth.Name = "nUDWidth";
 			this.nUDWidth.Size = new System.Drawing.Size(40, 19);
 			this.nUDWidth.TabIndex = 5;
-			this.nUDWidth.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			this.nUDWidth.ValueChanged += new System.EventHandler(this.nUDWH_ValueChanged);
 			this.nUDWidth.Leave += new System.EventHandler(this.nUDWH_ValueChanged);
 			// 
@@ -395,7 +394,6 @@ namespace SVGPICMAKER {
 			this.nUDHeight.Name = "nUDHeight";
 			this.nUDHeight.Size = new System.Drawing.Size(40, 19);
 			this.nUDHeight.TabIndex = 5;
-			this.nUDHeight.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			this.nUDHeight.ValueChanged += new System.EventHandler(this.nUDWH_ValueChanged);
 			this.nUDHeight.Leave += new System.EventHandler(this.nUDWH_ValueChanged);
 			// 
@@ -415,7 +413,6 @@ namespace SVGPICMAKER {
 			this.nUDRatio.Name = "nUDRatio";
 			this.nUDRatio.Size = new System.Drawing.Size(48, 19);
 			this.nUDRatio.TabIndex = 5;
-			this.nUDRatio.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			this.nUDRatio.ValueChanged += new System.EventHandler(this.nUDRatio_ValueChanged);
 			this.nUDRatio.Leave += new System.EventHandler(this.nUDRatio_ValueChanged);
 			// 
@@ -774,17 +771,18 @@ namespace SVGPICMAKER {
 			if(this.GW==0||this.GH==0)return;
 			double awidth=(double)this.selRec.Width/(double)GW;
 			double aheight=(double)this.selRec.Height/(double)GH;
+			int width=this.selRec.Width,height=this.selRec.Height;
 			if(awidth!=aheight) {
 				this.nUDRatio.BackColor=Color.MistyRose;
 			} else {
 				this.nUDRatio.BackColor=SystemColors.Window;
 				this.nUDRatio.Value=(int)(awidth*100);
 			}
-			if(this.selRec.Width!=this.nUDWidth.Value) {
-				this.nUDWidth.Value=this.selRec.Width;
+			if(width!=this.nUDWidth.Value) {
+				this.nUDWidth.Value=width;
 			}
-			if(this.selRec.Height!=this.nUDHeight.Value) {
-				this.nUDHeight.Value=this.selRec.Height;
+			if(height!=this.nUDHeight.Value) {
+				this.nUDHeight.Value=height;
 			}
 		}
 

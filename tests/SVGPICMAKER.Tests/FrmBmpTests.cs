@@ -228,6 +228,10 @@ namespace SVGPICMAKER.Tests
 			Ui.Call(fresh, "picMain_MouseMove", null, new MouseEventArgs(MouseButtons.Left, 0, 40, 40, 0));
 			Ui.Click(main, "btnRestorePos_Click");
 			Assert.Equal(new Rectangle(0, 0, 48, 64), Ui.Get<Rectangle>(fresh, "selRec"));
+			FrmMainTests.Hints(main).AddHint(2, "rectangle", "10_0_50_60");
+			Ui.Click(main, "btnRestorePos_Click");
+			Assert.Equal(new Rectangle(10, 0, 40, 60), Ui.Get<Rectangle>(fresh, "selRec"));
+			Assert.Equal(new[] { 40m, 60m }, new[] { Ui.Get<NumericUpDown>(fresh, "nUDWidth").Value, Ui.Get<NumericUpDown>(fresh, "nUDHeight").Value });
 			fresh.Dispose();
 		}
 
