@@ -104,11 +104,16 @@ namespace SVGPICMAKER.Tests
 			return f => Find(f, text).PerformClick();
 		}
 
-		/// <summary>Types a full path into a file dialog and accepts it.</summary>
+		/// <summary>
+		/// Types a full path into a file dialog and accepts it. Mono's file view first gets time
+		/// to make its picture thumbnails: its thread holds a lock while it waits on this one,
+		/// and closing the dialog takes that lock.
+		/// </summary>
 		public static Action<Form> FileName(string path)
 		{
 			return f =>
 			{
+				for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
 				foreach (Control c in f.Controls)
 				{
 					ComboBox cb = c as ComboBox;
