@@ -1727,14 +1727,15 @@ namespace SVGPICMAKER
             allhintfile = sp.AllHintFileName;
             svgdeffile  = sp.SVGDefFileName ;
             svgpicfile  = sp.SVGPicFileName;
-            // A definition file takes precedence because it can also load the sheet image through
-            // its surfacefile entry. The image path is used only when the definition file is
-            // absent. The hint file loads last, so it replaces the facenos taken from the
-            // definition.
+            // The project's own picture is the sheet when it exists; the definition file's
+            // surfacefile entry loads the sheet only when it does not. The hint file loads last,
+            // so it replaces the facenos taken from the definition.
+            bool haspic = svgpicfile != null && System.IO.File.Exists(svgpicfile);
             if(svgdeffile != null && System.IO.File.Exists(svgdeffile))
             {
-                ReadSVGDefFile(svgdeffile,true,false);
-            }else if(svgpicfile != null && System.IO.File.Exists(svgpicfile))
+                ReadSVGDefFile(svgdeffile,!haspic,false);
+            }
+            if(haspic)
             {
                 LoadSVG(svgpicfile);
             }
@@ -1751,16 +1752,16 @@ namespace SVGPICMAKER
             {
                 btnOpenSurface_Click(null,null);
             }
-            if(sp.PictureLoadDir != null && System.IO.Directory.Exists(sp.PictureLoadDir))
-            {
-                frmBmp.LoadPictures(sp.PictureLoadDir);
-                frmBmp.fBDLoad.SelectedPath = sp.PictureLoadDir;
-            }
             if(sp.BackColor!=null)
             {
                 frmBmp.pbTrans.BackColor = FrmBmp.str2color(sp.BackColor);
             }
             frmBmp.chkAutoTrans.Checked = sp.IsAutoTrans;
+            if(sp.PictureLoadDir != null && System.IO.Directory.Exists(sp.PictureLoadDir))
+            {
+                frmBmp.LoadPictures(sp.PictureLoadDir);
+                frmBmp.fBDLoad.SelectedPath = sp.PictureLoadDir;
+            }
             if(sp.Method != null)
             {
                 for(int i=0;i<frmBmp.cboMethod.Items.Count;i++)

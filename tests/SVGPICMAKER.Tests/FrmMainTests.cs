@@ -243,6 +243,7 @@ namespace SVGPICMAKER.Tests
 			editor.cboMethod.SelectedIndex = 2;
 			editor.pbTrans.BackColor = Color.FromArgb(1, 2, 3);
 			editor.tsgdir = dir;
+			editor.fBDLoad.SelectedPath = dir;
 
 			string out2 = Ui.TempDir();
 			string spf = Path.Combine(out2, "p.spf");
@@ -267,8 +268,19 @@ namespace SVGPICMAKER.Tests
 				Assert.Equal(2, ed.cboMethod.SelectedIndex);
 				Assert.Equal("1-2-3", FrmBmp.color2str(ed.pbTrans.BackColor));
 				Assert.Equal(dir, ed.tsgdir);
+				Assert.Equal("1-2-3", FrmBmp.color2str(Ui.Get<Bitmap>(ed, "facebmp").GetPixel(0, 0)));
 				opened.Dispose();
 			}
+
+			main.Dispose();
+			main = Sheet();
+			string q = Path.Combine(Ui.TempDir(), "q");
+			Ui.Answer(() => Ui.Click(main, "menuSaveProject_Click"), Ui.FileName(q + ".spf"),
+				Ui.FileName(q + "_hint.txt"), Ui.FileName(q + ".txt"), Ui.FileName(q + ".png"));
+			FrmMain fromNew = Start();
+			Ui.Call(fromNew, "loadProject", q + ".spf");
+			Assert.Equal(Colors[4].ToArgb(), Cell(fromNew, 4).ToArgb());
+			fromNew.Dispose();
 		}
 
 		[Fact]
