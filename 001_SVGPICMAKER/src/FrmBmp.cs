@@ -258,7 +258,6 @@ namespace SVGPICMAKER {
 			// 
 			// cboPos
 			// 
-			this.cboPos.ItemHeight = 12;
 			this.cboPos.Location = new System.Drawing.Point(0, 336);
 			this.cboPos.Name = "cboPos";
 			this.cboPos.Size = new System.Drawing.Size(192, 20);
