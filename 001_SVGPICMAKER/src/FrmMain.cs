@@ -922,13 +922,14 @@ namespace SVGPICMAKER
         }
 
         /// <summary>
-        /// Maps a click position to a frame index. There is no range check. With MaxX=10, the point
-        /// (100,70) gives x=2, y=1, so the index is 12.
+        /// Maps a click position to a frame index. With MaxX=10, the point (100,70) gives x=2, y=1,
+        /// so the index is 12. A point in the partial cells at the right or bottom edge gives -1.
         /// </summary>
         private int point2index(Point p)
         {
             int x = p.X/W;
             int y = p.Y/H;
+            if(x>=MaxX || y>=MaxY)return -1;
             int index = x+y*MaxX;
             return index;
         }
@@ -962,7 +963,9 @@ namespace SVGPICMAKER
         {
             System.IO.FileInfo f = new System.IO.FileInfo(filename);
             FileStream fs =null;
-            try{fs = f.Open(System.IO.FileMode.Open,System.IO.FileAccess.Read,System.IO.FileShare.ReadWrite);svgbmp = (System.Drawing.Bitmap)Image.FromStream(fs);
+            // The file is copied into memory first: the bitmap reads from its stream for as long
+            // as it lives, and the file stream is closed below.
+            try{fs = f.Open(System.IO.FileMode.Open,System.IO.FileAccess.Read,System.IO.FileShare.ReadWrite);MemoryStream ms = new MemoryStream();fs.CopyTo(ms);svgbmp = (System.Drawing.Bitmap)Image.FromStream(ms);
             }
             catch(Exception ex)
             {
@@ -977,9 +980,11 @@ namespace SVGPICMAKER
             MaxY = (int)Math.Floor((double)svgbmp.Height/(double)H);            
             MaxIndex =MaxX*MaxY;
             picSVG.Size = svgbmp.Size;
-            // GDI+ cannot create a Graphics object on an indexed pixel format. Such images are
+            // GDI+ cannot create a Graphics object on an indexed pixel format, and Mono's
+            // libgdiplus shows a 24bpp bitmap as black in the picture box. Such images are
             // therefore redrawn onto a 32bpp copy before svgG is made from them.
-            if(svgbmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format8bppIndexed ||
+            if(svgbmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format24bppRgb ||
+                svgbmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format8bppIndexed ||
                 svgbmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format4bppIndexed ||
                 svgbmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format1bppIndexed ||
                 svgbmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Indexed
@@ -1026,7 +1031,9 @@ namespace SVGPICMAKER
         {
             if(sel <0)return;
             Rectangle rec = index2rec(sel);
-            e.Graphics.DrawRectangle(new Pen(Color.FromArgb((int)selalpha,255,0,0),3),rec);
+            Pen pen = new Pen(Color.FromArgb((int)selalpha,255,0,0),3);
+            e.Graphics.DrawRectangle(pen,rec);
+            pen.Dispose();
         }
 
         private void picSVG_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -1035,12 +1042,14 @@ namespace SVGPICMAKER
             {
                 if(sel<0)return;
                 int index = point2index(new Point(e.X,e.Y));
+                if(index<0)return;
                 swap(sel,index);
                 RefreshKoma();
                 setPicSVGImage();
             }else if(e.Button == MouseButtons.Left)
             {
                 int index = point2index(new Point(e.X,e.Y));
+                if(index<0)return;
                 sel = index;
                 refreshLabel();
                 RefreshKoma();
@@ -1487,6 +1496,7 @@ namespace SVGPICMAKER
         private void refreshNumbering()
         {
             if(svgbmp==null ||svghint==null)return;
+            if(numbmp!=null)numbmp.Dispose();
             numbmp = new Bitmap(svgbmp.Width,svgbmp.Height,System.Drawing.Imaging.PixelFormat.Format32bppRgb);
             Rectangle rec;
             StringFormat sf=null;
@@ -1538,6 +1548,10 @@ namespace SVGPICMAKER
                 }
                 g.DrawString(sel.ToString("000"),ft,Brushes.White,rec.Left,rec.Top);
             }
+            g.Dispose();
+            ft.Dispose();
+            ff.Dispose();
+            sf.Dispose();
         }
 
         private void txtHint_DoubleClick(object sender, System.EventArgs e)
@@ -1643,8 +1657,9 @@ namespace SVGPICMAKER
 
         private void menuLoadSVG_Click(object sender, System.EventArgs e)
         {
+            if(oFDReadSVGHint.ShowDialog()!=DialogResult.OK)return;
             svghint = new SVGHint();
-            ReadSVGDefFile(true,false);
+            ReadSVGDefFile(oFDReadSVGHint.FileName,true,false);
         }
 
         private void menuReplaceFaceno_Click(object sender, System.EventArgs e)

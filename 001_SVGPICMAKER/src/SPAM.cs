@@ -14,7 +14,7 @@ namespace SVGPICMAKER
 			hints=new Hashtable[MAXINDEX];
 		}
 		public SVGHint(Hashtable[] h):this() {
-			// Copies only the array of references, so the clone shares each Hashtable with the
+			// Copies only the array of references, so the new object shares each Hashtable with the
 			// source; a source longer than 1000 slots throws.
 			h.CopyTo(hints,0);
 		}
@@ -128,7 +128,10 @@ namespace SVGPICMAKER
 		}
 		/** <summary> 複製 </summary> */
 		public object Clone() {
-			return new SVGHint(hints);
+			// Each slot's table is copied too, so that a change to the clone leaves this one as it is.
+			SVGHint c=new SVGHint(hints);
+			for(int i=0;i<MAXINDEX;i++)if(hints[i]!=null)c.hints[i]=(Hashtable)hints[i].Clone();
+			return c;
 		}
 		private Hashtable[] hints;
 		private static int MAXINDEX=1000;

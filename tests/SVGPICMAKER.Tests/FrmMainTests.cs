@@ -131,17 +131,32 @@ namespace SVGPICMAKER.Tests
 			Bitmap bmp = Ui.Get<Bitmap>(main, "svgbmp");
 			Assert.Equal(System.Drawing.Imaging.PixelFormat.Format32bppRgb, bmp.PixelFormat);
 			Assert.Equal(4, Ui.Get<int>(main, "MaxIndex"));
+			PictureBox pic = Ui.Get<PictureBox>(main, "picSVG");
+			Ui.Call(main, "picSVG_MouseDown", pic, new MouseEventArgs(MouseButtons.Left, 1, 98, 10, 0));
+			Assert.Equal(-1, Ui.Get<int>(main, "sel"));
+			Ui.Call(main, "picSVG_MouseDown", pic, new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+			Hints(main).AddHint(0, "faceno", 1);
+			Ui.Call(main, "picSVG_MouseDown", pic, new MouseEventArgs(MouseButtons.Right, 1, 10, 129, 0));
+			Assert.Equal("1 - - -", Faces(main));
 
 			string jpg = Path.Combine(dir, "out.jpg");
 			Ui.Answer(() => Ui.Click(main, "mnuSave_Click"), Ui.FileName(jpg));
 			Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(jpg).Take(2));
 			Assert.Equal(jpg, Ui.Get<string>(main, "svgpicfile"));
+			Ui.Answer(() => Ui.Click(main, "mnuLoad_Click"), Ui.FileName(jpg));
+			Ui.Click(main, "menuShowNumber_Click");
+			pic.Refresh();
+			Bitmap screen = new Bitmap(1, 1);
+			using (Graphics g = Graphics.FromImage(screen)) g.CopyFromScreen(pic.PointToScreen(new Point(24, 32)), Point.Empty, screen.Size);
+			Assert.InRange(screen.GetPixel(0, 0).B, 200, 255);
 		}
 
 		[Fact]
 		public void LoadSvgDefinitionMapsSurfacesToCellsAndLoadsItsImage()
 		{
-			main = Start();
+			main = Sheet();
+			Ui.Answer(() => Ui.Click(main, "menuLoadSVG_Click"), Ui.Press("Cancel"));
+			Assert.Equal("10 11 12 13 14 15", Faces(main));
 			string def = Definition();
 			Ui.Answer(() => Ui.Click(main, "menuLoadSVG_Click"), Ui.FileName(def));
 			Assert.Equal("0&5 - - - 1 -", Faces(main));
@@ -325,6 +340,9 @@ namespace SVGPICMAKER.Tests
 			Ui.Set(main, "sel", 1);
 			Ui.Click(main, "btnDelHere_Click");
 			Assert.Equal(Color.White.ToArgb(), Cell(main, 1).ToArgb());
+			Ui.Answer(() => Ui.Click(main, "menuReplaceFaceno_Click"), Ui.FileName(Definition()));
+			Ui.Click(main, "menuEditUndo_Click");
+			Assert.Equal("- 11 12 13 14 15", Faces(main));
 		}
 
 		[Fact]
