@@ -668,8 +668,9 @@ namespace SVGPICMAKER {
 			// bkColor. Copying into buf before closing the stream keeps facebmp free of the stream
 			// that Image.FromStream reads from.
 			this.filename=this.cboFlist.Text;
+			FileStream fstr=null;
 			try {
-				FileStream fstr=File.Open(this.filename,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
+				fstr=File.Open(this.filename,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
 				this.facebmp=(Bitmap)Image.FromStream(fstr);
 				Bitmap buf=new Bitmap(this.facebmp.Width,this.facebmp.Height,System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 				Graphics gra=Graphics.FromImage(buf);
@@ -684,6 +685,7 @@ namespace SVGPICMAKER {
 				this.facebmp=buf;
 				fstr.Close();
 			} catch(Exception ex) {
+				if(fstr!=null)fstr.Close();
 				MessageBox.Show(this,"画像ファイル読み込みに失敗しました\r\n"+ex.Message,
 					"エラー",MessageBoxButtons.OK,MessageBoxIcon.Error);
 				// A file that fails to load is dropped from the list, so Prev and Next skip it
@@ -809,7 +811,9 @@ namespace SVGPICMAKER {
 			if(this.facebmp==null)
 				return;
 			//枠の強調
-			e.Graphics.DrawRectangle(new Pen(Color.FromArgb(this.selalpha,255,0,0),3),this.selRec);
+			Pen pen=new Pen(Color.FromArgb(this.selalpha,255,0,0),3);
+			e.Graphics.DrawRectangle(pen,this.selRec);
+			pen.Dispose();
 		}
 
 		private void picComposit_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
@@ -1278,7 +1282,7 @@ namespace SVGPICMAKER {
 				//どこから持ってくればいいんだか
 				if(hint.ContainsKey("filepath")) {
 					def=(string)hint["filepath"];
-				} else if(this.fBDLoad.SelectedPath!=null) {
+				} else if(this.fBDLoad.SelectedPath!=string.Empty) {
 					def=this.fBDLoad.SelectedPath;
 				}
 				String fname=Path.Combine(def,hint["filename"].ToString());
