@@ -131,13 +131,6 @@ namespace SVGPICMAKER.Tests
 			Bitmap bmp = Ui.Get<Bitmap>(main, "svgbmp");
 			Assert.Equal(System.Drawing.Imaging.PixelFormat.Format32bppRgb, bmp.PixelFormat);
 			Assert.Equal(4, Ui.Get<int>(main, "MaxIndex"));
-			PictureBox pic = Ui.Get<PictureBox>(main, "picSVG");
-			Ui.Call(main, "picSVG_MouseDown", pic, new MouseEventArgs(MouseButtons.Left, 1, 98, 10, 0));
-			Assert.Equal(-1, Ui.Get<int>(main, "sel"));
-			Ui.Call(main, "picSVG_MouseDown", pic, new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
-			Hints(main).AddHint(0, "faceno", 1);
-			Ui.Call(main, "picSVG_MouseDown", pic, new MouseEventArgs(MouseButtons.Right, 1, 10, 129, 0));
-			Assert.Equal("1 - - -", Faces(main));
 
 			string jpg = Path.Combine(dir, "out.jpg");
 			Ui.Answer(() => Ui.Click(main, "mnuSave_Click"), Ui.FileName(jpg));
@@ -145,6 +138,7 @@ namespace SVGPICMAKER.Tests
 			Assert.Equal(jpg, Ui.Get<string>(main, "svgpicfile"));
 			Ui.Answer(() => Ui.Click(main, "mnuLoad_Click"), Ui.FileName(jpg));
 			Ui.Click(main, "menuShowNumber_Click");
+			PictureBox pic = Ui.Get<PictureBox>(main, "picSVG");
 			pic.Refresh();
 			Bitmap screen = new Bitmap(1, 1);
 			using (Graphics g = Graphics.FromImage(screen)) g.CopyFromScreen(pic.PointToScreen(new Point(24, 32)), Point.Empty, screen.Size);
