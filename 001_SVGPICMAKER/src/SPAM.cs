@@ -129,7 +129,7 @@ namespace SVGPICMAKER
 		/** <summary> 複製 </summary> */
 		public object Clone() {
 			// Each slot's table is copied too, so that a change to the clone leaves this one as it is.
-			SVGHint c=new SVGHint(hints);
+			SVGHint c=new SVGHint();
 			for(int i=0;i<MAXINDEX;i++)if(hints[i]!=null)c.hints[i]=(Hashtable)hints[i].Clone();
 			return c;
 		}
