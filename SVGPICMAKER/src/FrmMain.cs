@@ -59,11 +59,11 @@ namespace SVGPICMAKER
         private System.Windows.Forms.MenuItem menuSaveAllHint;
         private System.Windows.Forms.SaveFileDialog sFDSVGHint;
         private System.Windows.Forms.SaveFileDialog sFDAllHint;
-        private System.Windows.Forms.PictureBox picUndo;
+        private System.Windows.Forms.PictureBox picClip;
         private System.Windows.Forms.Button btnCopy;
         private System.Windows.Forms.Button btnPaste;
         private System.Windows.Forms.Label label1;
-        private Hashtable undohint;
+        private Hashtable cliphint;
         private SVGHint svghint;
         private SVGHint allundohint;
         private System.Windows.Forms.CheckBox chkNext;
@@ -86,10 +86,10 @@ namespace SVGPICMAKER
         private Hashtable svgdefhint;
         private System.Windows.Forms.MenuItem menuRandom;
         private Bitmap allundobmp;
-        private Bitmap undobmp=null;
+        private Bitmap clipbmp=null;
         private SVG.SVGDef svg;
         private System.Windows.Forms.MenuItem menuSaveSVG;
-        private Graphics undoG; 
+        private Graphics clipG; 
         private System.Windows.Forms.SaveFileDialog sFDSVGDef;
         private System.Windows.Forms.MenuItem menuEditSVGDef;
         private System.Windows.Forms.MenuItem menuAutoCreate;
@@ -164,7 +164,7 @@ namespace SVGPICMAKER
             this.btnSetMoto = new System.Windows.Forms.Button();
             this.txtHint = new System.Windows.Forms.TextBox();
             this.btnRestoreEditor = new System.Windows.Forms.Button();
-            this.picUndo = new System.Windows.Forms.PictureBox();
+            this.picClip = new System.Windows.Forms.PictureBox();
             this.btnCopy = new System.Windows.Forms.Button();
             this.btnPaste = new System.Windows.Forms.Button();
             this.btnRestorePos = new System.Windows.Forms.Button();
@@ -262,7 +262,7 @@ namespace SVGPICMAKER
             this.pnlControl.Controls.Add(this.btnSetMoto);
             this.pnlControl.Controls.Add(this.txtHint);
             this.pnlControl.Controls.Add(this.btnRestoreEditor);
-            this.pnlControl.Controls.Add(this.picUndo);
+            this.pnlControl.Controls.Add(this.picClip);
             this.pnlControl.Controls.Add(this.btnCopy);
             this.pnlControl.Controls.Add(this.btnPaste);
             this.pnlControl.Controls.Add(this.btnRestorePos);
@@ -368,14 +368,14 @@ namespace SVGPICMAKER
             this.btnRestoreEditor.Text = "ヒント情報にエディタの全てをあわせる";
             this.btnRestoreEditor.Click += new System.EventHandler(this.btnRestoreEditor_Click);
             // 
-            // picUndo
+            // picClip
             // 
-            this.picUndo.BackColor = System.Drawing.Color.Black;
-            this.picUndo.Location = new System.Drawing.Point(400, 88);
-            this.picUndo.Name = "picUndo";
-            this.picUndo.Size = new System.Drawing.Size(48, 64);
-            this.picUndo.TabIndex = 2;
-            this.picUndo.TabStop = false;
+            this.picClip.BackColor = System.Drawing.Color.Black;
+            this.picClip.Location = new System.Drawing.Point(400, 88);
+            this.picClip.Name = "picClip";
+            this.picClip.Size = new System.Drawing.Size(48, 64);
+            this.picClip.TabIndex = 2;
+            this.picClip.TabStop = false;
             // 
             // btnCopy
             // 
@@ -866,9 +866,9 @@ namespace SVGPICMAKER
             bmp2 = new Bitmap(W, H);
             g1 = Graphics.FromImage(bmp1);
             g2 = Graphics.FromImage(bmp2);
-            undobmp = new Bitmap(W, H, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
-            undoG = Graphics.FromImage(undobmp);
-            undoG.FillRectangle(System.Drawing.Brushes.Black,0,0,W,H);
+            clipbmp = new Bitmap(W, H, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+            clipG = Graphics.FromImage(clipbmp);
+            clipG.FillRectangle(System.Drawing.Brushes.Black,0,0,W,H);
             ResizeLayout();
             tmrMain.Start();
             svgdefhint = new Hashtable();
@@ -1417,22 +1417,22 @@ namespace SVGPICMAKER
         }
 
         /// <summary>
-        /// The "clipboard" is the internal undobmp and undohint buffer, not the system clipboard.
+        /// The "clipboard" is the internal clipbmp and cliphint buffer, not the system clipboard.
         /// Paste writes that buffer into the selected cell through SetKoma.
         /// </summary>
         private void btnCopy_Click(object sender, System.EventArgs e)
         {
             if(svgbmp == null)return;
             if(sel<0)return;
-            undoG.DrawImage(svgbmp,new Rectangle(0,0,W,H),index2rec(sel),GraphicsUnit.Pixel);
-            picUndo.Image = undobmp;
-            undohint = svghint.GetHintTable(sel);
+            clipG.DrawImage(svgbmp,new Rectangle(0,0,W,H),index2rec(sel),GraphicsUnit.Pixel);
+            picClip.Image = clipbmp;
+            cliphint = svghint.GetHintTable(sel);
         }
 
         private void btnPaste_Click(object sender, System.EventArgs e)
         {
             setUndo();
-            SetKoma(undobmp,undohint);
+            SetKoma(clipbmp,cliphint);
         }
 
         private void menuLoadAllHint_Click(object sender, System.EventArgs e)
