@@ -646,11 +646,11 @@ namespace SVGPICMAKER {
 
 			string[] bmpfiles=Directory.GetFiles(path,"*.bmp");
 			string[] pngfiles=Directory.GetFiles(path,"*.png");
-			int mojisu=bmpfiles.Length+pngfiles.Length;
-			if(mojisu==0)
+			int filecount=bmpfiles.Length+pngfiles.Length;
+			if(filecount==0)
 				return;
 
-			string[] files=new string[mojisu];
+			string[] files=new string[filecount];
 			for(int i=0;i<bmpfiles.Length;i++)
 				files[i]=bmpfiles[i];
 			for(int i=0;i<pngfiles.Length;i++)

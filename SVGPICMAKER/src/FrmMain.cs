@@ -872,7 +872,7 @@ namespace SVGPICMAKER
             ResizeLayout();
             tmrMain.Start();
             svgdefhint = new Hashtable();
-            //エクスプローラ、SendtoからのDDはここで社スう
+            //エクスプローラ、SendtoからのDDはここで扱う
             if(Environment.GetCommandLineArgs().Length>1)
             {
                 string filename =Environment.GetCommandLineArgs()[1];
@@ -1509,13 +1509,13 @@ namespace SVGPICMAKER
             sf.Alignment = StringAlignment.Far;
             sf.LineAlignment = StringAlignment.Far;
             string faceno ="";
-            for(int sel = 0;sel<MaxIndex;sel++)
+            for(int index = 0;index<MaxIndex;index++)
             {
-                rec = index2rec(sel);
-                Hashtable hint = svghint.GetHintTable(sel);
+                rec = index2rec(index);
+                Hashtable hint = svghint.GetHintTable(index);
                 if(hint != null && hint.ContainsKey("faceno"))
                 {
-                    string[] facenos = svghint.GetHintTable(sel)["faceno"].ToString().Split('&');
+                    string[] facenos = svghint.GetHintTable(index)["faceno"].ToString().Split('&');
                     for(int i=0;i<facenos.Length;i++)
                     {
                         if(i!=0){
@@ -1543,10 +1543,10 @@ namespace SVGPICMAKER
                 {
                     for(int y=-1;y<=1;y++)
                     {
-                        g.DrawString(sel.ToString("000"),ft,Brushes.Black,rec.Left+x,rec.Top+y);
+                        g.DrawString(index.ToString("000"),ft,Brushes.Black,rec.Left+x,rec.Top+y);
                     }
                 }
-                g.DrawString(sel.ToString("000"),ft,Brushes.White,rec.Left,rec.Top);
+                g.DrawString(index.ToString("000"),ft,Brushes.White,rec.Left,rec.Top);
             }
             g.Dispose();
             ft.Dispose();
@@ -1611,10 +1611,10 @@ namespace SVGPICMAKER
             if(!isAppend)svghint.ClearFaceNO();
             Hashtable sets;
             SVG.FaceSet[] faceset = svg.GetFaseSets();
-            int ckount = svg.Count;
+            int count = svg.Count;
             int spriteno;
             int surfaceno;
-            for(int i=0;i<ckount;i++)
+            for(int i=0;i<count;i++)
             {
                 spriteno = faceset[i].spriteno;
                 surfaceno = faceset[i].surfaceno;
@@ -1852,15 +1852,15 @@ namespace SVGPICMAKER
             {
                 sb.Append("\r\n");
                 Hashtable seqsets = new Hashtable(svg.GetSequentialSets());
-                int[] keys1 = new int[seqsets.Count];
-                seqsets.Keys.CopyTo(keys1,0);
-                System.Array.Sort(keys1);
+                int[] seqkeys = new int[seqsets.Count];
+                seqsets.Keys.CopyTo(seqkeys,0);
+                System.Array.Sort(seqkeys);
                 SVG.SequentialSet seqset;
                 int[] animset;
                 int j;
-                for(int i=0;i<keys1.Length;i++)
+                for(int i=0;i<seqkeys.Length;i++)
                 {
-                    int key = keys1[i];
+                    int key = seqkeys[i];
                     int beginno = key;
                     seqset = (SVG.SequentialSet)seqsets[key];
                     animset = seqset.animationset;
@@ -1890,20 +1890,20 @@ namespace SVGPICMAKER
             {
                 sb.Append("\r\n");
                 Hashtable aliassets =new Hashtable(svg.GetAliasSets());
-                string[] keys = new string[aliassets.Count];
-                aliassets.Keys.CopyTo(keys,0);
+                string[] aliaskeys = new string[aliassets.Count];
+                aliassets.Keys.CopyTo(aliaskeys,0);
                 AliasCompareator comparator = new AliasCompareator();
-                System.Array.Sort(keys,comparator);
-                for(int i=0;i<keys.Length;i++)
+                System.Array.Sort(aliaskeys,comparator);
+                for(int i=0;i<aliaskeys.Length;i++)
                 {
-                    string key = keys[i];
+                    string key = aliaskeys[i];
                     int baseid;
                     int aliasid;
                     // Alias keys have the form "base.alias". Base 0 is written as "sakura" and any
                     // other base as "kero".
-                    string[] keys2 = key.Split('.');
-                    baseid = int.Parse(keys2[0]);
-                    aliasid = int.Parse(keys2[1]);
+                    string[] keyparts = key.Split('.');
+                    baseid = int.Parse(keyparts[0]);
+                    aliasid = int.Parse(keyparts[1]);
                     SVG.AliasSet aliasset = (SVG.AliasSet)aliassets[key];
                     int[] alias = aliasset.aliasset;
                     sb.Append("alias=[");
