@@ -114,7 +114,7 @@ namespace SVG
                 }
             }
 
-            return -1;
+            return NOSPRITE;
 		}
 
         /// <summary>

@@ -1212,10 +1212,9 @@ namespace SVGPICMAKER
             if(frmBmp == null)return;
             if(!frmBmp.Visible)frmBmp.Visible = true;
             Rectangle rec= index2rec(sel);
-            // This bitmap is fixed at 48x64, which equals the W x H cell size.
-            Bitmap bmp = new Bitmap(48,64,System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+            Bitmap bmp = new Bitmap(W,H,System.Drawing.Imaging.PixelFormat.Format32bppRgb);
             Graphics g = Graphics.FromImage(bmp);
-            g.DrawImage(svgbmp,new Rectangle(0,0,48,64),rec,GraphicsUnit.Pixel);
+            g.DrawImage(svgbmp,new Rectangle(0,0,W,H),rec,GraphicsUnit.Pixel);
             frmBmp.SetMotoBmp(bmp);
         }
 
