@@ -224,7 +224,7 @@ namespace SVG
 				fi = new FileInfo( filename );
 				// ReadWrite sharing lets the file be read while another program holds it open for
 				// writing; the text is decoded as Shift-JIS.
-				fin = new StreamReader( (Stream)fi.Open( FileMode.Open, FileAccess.Read, FileShare.ReadWrite), 
+				fin = new StreamReader( fi.Open( FileMode.Open, FileAccess.Read, FileShare.ReadWrite), 
 								Encoding.GetEncoding("Shift-JIS") );
 				buf = fin.ReadToEnd();
 				fin.Close();
@@ -275,11 +275,8 @@ namespace SVG
         /// <param name="str">パース対象文字列</param>
         private bool readSVG3(string str)
         {
-            //加工用に入力データをバッファにコピー
-            string s = str;
-
             //,で文字列を分けて配列に格納
-            string[] swords = s.Split(new Char[] { ',' });
+            string[] swords = str.Split(new Char[] { ',' });
 
             //各トークンごとに処理していく
             for (int j = 0; j < swords.Length; j++)
@@ -304,10 +301,9 @@ namespace SVG
         /// <param name="str">解析対象文字列</param>
         private void SVG3dataStringParse(string str)
         {
-            string txt = str;
             // Splitting on every "=" means a value containing "=" yields more parts and falls
             // through to the sequential/alias branch or is ignored.
-            string[] s1 = txt.Split(new Char[] { '=' });
+            string[] s1 = str.Split(new Char[] { '=' });
 
             //一行トークンはsurfacedefのみ
             if (s1.Length == 1)
@@ -554,7 +550,7 @@ namespace SVG
                 int a, b;
                 bool r1 = Int32.TryParse(ab[0], out a);
                 bool r2 = Int32.TryParse(ab[1], out b);
-                if (r1 && r2 != false)
+                if (r1 && r2)
                 {
                     from = a;
                     to = b;
@@ -680,7 +676,7 @@ namespace SVG
                     int a, b;
                     bool r1 = Int32.TryParse(ab[0], out a);
                     bool r2 = Int32.TryParse(ab[1], out b);
-                    if (r1 && r2 != false)
+                    if (r1 && r2)
                     {
                         this.addFaceSet(a, b);
                     }
@@ -835,7 +831,7 @@ namespace SVG
             // insertion order.
             foreach (string key in properties.Keys)
             {
-                str.Append(key.ToString());
+                str.Append(key);
                 str.Append("=");
                 str.Append(properties[key]);
                 str.Append("\r\n");

@@ -770,8 +770,8 @@ namespace SVGPICMAKER {
 		/// </summary>
 		void checkRatio() {
 			if(this.GW==0||this.GH==0)return;
-			double awidth=(double)this.selRec.Width/(double)GW;
-			double aheight=(double)this.selRec.Height/(double)GH;
+			double awidth=(double)this.selRec.Width/GW;
+			double aheight=(double)this.selRec.Height/GH;
 			int width=this.selRec.Width,height=this.selRec.Height;
 			if(awidth!=aheight) {
 				this.nUDRatio.BackColor=Color.MistyRose;
@@ -929,7 +929,7 @@ namespace SVGPICMAKER {
 			Color ret=Color.White;
 			string[] strs=str.Split(new char[1]{'-'});
 			if(strs.Length==3)
-				ret=Color.FromArgb(int.Parse(strs[0].ToString()),int.Parse(strs[1].ToString()),int.Parse(strs[2].ToString()));
+				ret=Color.FromArgb(int.Parse(strs[0]),int.Parse(strs[1]),int.Parse(strs[2]));
 			return ret;
 		}
 
@@ -1091,8 +1091,7 @@ namespace SVGPICMAKER {
 		/// </summary>
 		protected override bool ProcessDialogKey(Keys keyData)
 		{
-			Keys key=keyData;
-			switch(key) {
+			switch(keyData) {
 				case Keys.Up:
 					this.selRec.Offset(0,-1);
 					this.RefreshAll();
@@ -1201,9 +1200,7 @@ namespace SVGPICMAKER {
 			if(keta_head!=-1 && keta_tail==-1)keta_tail=fname.Length;
 			if(keta_head==-1|| keta_tail==-1 || keta_head>=keta_tail)return -1;
 			try {
-				string realn=fname.Substring(keta_head,keta_tail-keta_head);
-				int realint=int.Parse(realn);
-				return realint;
+				return int.Parse(fname.Substring(keta_head,keta_tail-keta_head));
 			} catch(Exception) {
 				return -1;
 			}

@@ -976,8 +976,8 @@ namespace SVGPICMAKER
             if(fs!=null)fs.Close();
             // Partial cells are ignored. A 500-pixel-wide image holds 10 columns of 48, and the
             // last 20 pixels never belong to any index.
-            MaxX = (int)Math.Floor((double)svgbmp.Width/(double)W);
-            MaxY = (int)Math.Floor((double)svgbmp.Height/(double)H);            
+            MaxX = (int)Math.Floor((double)svgbmp.Width/W);
+            MaxY = (int)Math.Floor((double)svgbmp.Height/H);            
             MaxIndex =MaxX*MaxY;
             picSVG.Size = svgbmp.Size;
             // GDI+ cannot create a Graphics object on an indexed pixel format, and Mono's
@@ -1031,7 +1031,7 @@ namespace SVGPICMAKER
         {
             if(sel <0)return;
             Rectangle rec = index2rec(sel);
-            Pen pen = new Pen(Color.FromArgb((int)selalpha,255,0,0),3);
+            Pen pen = new Pen(Color.FromArgb(selalpha,255,0,0),3);
             e.Graphics.DrawRectangle(pen,rec);
             pen.Dispose();
         }
@@ -1514,7 +1514,7 @@ namespace SVGPICMAKER
                 Hashtable hint = svghint.GetHintTable(index);
                 if(hint != null && hint.ContainsKey("faceno"))
                 {
-                    string[] facenos = svghint.GetHintTable(index)["faceno"].ToString().Split('&');
+                    string[] facenos = hint["faceno"].ToString().Split('&');
                     for(int i=0;i<facenos.Length;i++)
                     {
                         if(i!=0){
@@ -1528,7 +1528,6 @@ namespace SVGPICMAKER
                 {
                     faceno="×";
                 }
-                g.MeasureString(faceno,ft,100,sf);
                 //縁取り
                 for(int x=rec.X-1;x<=rec.X+1;x++)
                 {
@@ -1837,7 +1836,7 @@ namespace SVGPICMAKER
             if(svgparams.ContainsKey("version"))svgparams.Remove("version");
             foreach(string key in svgparams.Keys)
             {
-                sb.Append(key.ToString());
+                sb.Append(key);
                 sb.Append("=");
                 sb.Append(svgdefhint[key].ToString());
                 sb.Append("\r\n");
@@ -1860,11 +1859,10 @@ namespace SVGPICMAKER
                 for(int i=0;i<seqkeys.Length;i++)
                 {
                     int key = seqkeys[i];
-                    int beginno = key;
                     seqset = (SVG.SequentialSet)seqsets[key];
                     animset = seqset.animationset;
                     sb.Append("sequential=[");
-                    sb.Append(beginno.ToString());
+                    sb.Append(key.ToString());
                     sb.Append("=");
                     for(j=0;j<animset.Length;j++)
                     {
@@ -1942,7 +1940,7 @@ namespace SVGPICMAKER
         {
             if(hints.ContainsKey(key))
             {
-                string ret = key.ToString()+"="+hints[key].ToString()+"\r\n";
+                string ret = key+"="+hints[key].ToString()+"\r\n";
                 hints.Remove(key);
                 return ret;
             }else return "";
